@@ -63,9 +63,8 @@ namespace Artikelstammabgleich
 
             if (!string.IsNullOrWhiteSpace(info.KTrNr))
             {
-                // A missing or blank KArtNr would make TryGetValue throw on null, so this check
-                // only runs safely when KArtNr is set.
-                if (kostenarts.TryGetValue(info.KArtNr, out var kostenArt2) && kostenArt2.Kostenträgerrelevanz == Kostenträgerrelevanz.Keine)
+                // A missing KArtNr (already error 1) is skipped, as TryGetValue throws on null.
+                if (info.KArtNr != null && kostenarts.TryGetValue(info.KArtNr, out var kostenArt2) && kostenArt2.Kostenträgerrelevanz == Kostenträgerrelevanz.Keine)
                 {
                     yield return ee(8);
                 }
@@ -79,7 +78,7 @@ namespace Artikelstammabgleich
                     yield return ee(10);
                 }
             }
-            else if (kostenarts.TryGetValue(info.KArtNr, out var kostenArt2) && kostenArt2.Kostenträgerrelevanz == Kostenträgerrelevanz.Pflicht)
+            else if (info.KArtNr != null && kostenarts.TryGetValue(info.KArtNr, out var kostenArt2) && kostenArt2.Kostenträgerrelevanz == Kostenträgerrelevanz.Pflicht)
             {
                 yield return ee(11);
             }

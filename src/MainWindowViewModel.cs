@@ -48,6 +48,8 @@ namespace Artikelstammabgleich
         public MainWindowViewModel()
         {
             ServiceUrl = Settings.Default.ServiceUrl;
+            SpnIdentity = Settings.Default.SpnIdentity;
+            UpnIdentity = Settings.Default.UpnIdentity;
             if (string.IsNullOrEmpty(ServiceUrl))
             {
                 OnImportConnectionDataFromEco(null);
@@ -315,6 +317,7 @@ namespace Artikelstammabgleich
             // file.
             ArtikelInfos = null;
             ChangeItems = null;
+            CalculateStatus = Status.NotStarted;
 
             try
             {
@@ -570,7 +573,7 @@ namespace Artikelstammabgleich
                     return subject + " wiederhergestellt";
                 default:
                     // The default branch covers items that need no change.
-                    return (count == 1 ? "Ein" : $"{count} Artikel") + " sind bereits auf dem aktuellen Stand";
+                    return (count == 1 ? "Ein Artikel ist" : $"{count} Artikel sind") + " bereits auf dem aktuellen Stand";
             }
         }
 

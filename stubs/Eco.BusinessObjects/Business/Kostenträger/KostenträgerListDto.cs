@@ -1,0 +1,11 @@
+// Stand-in for the client library of the server behind IEcoService: holds only what
+// Artikelstammabgleich calls.
+using System.Runtime.Serialization;
+
+namespace Eco.BusinessObjects.Business.Kostenträger
+{
+    [DataContract]
+    public class KostenträgerListDto : BusinessBaseObjectListDto
+    {
+    }
+}

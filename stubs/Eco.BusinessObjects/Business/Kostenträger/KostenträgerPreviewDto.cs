@@ -1,0 +1,13 @@
+// Stand-in for the client library of the server behind IEcoService: holds only what
+// Artikelstammabgleich calls.
+using System.Runtime.Serialization;
+
+namespace Eco.BusinessObjects.Business.Kostenträger
+{
+    [DataContract]
+    public class KostenträgerPreviewDto : BusinessBaseObjectListDto
+    {
+        [DataMember]
+        public bool IsDeleted { get; set; }
+    }
+}
