@@ -39,9 +39,9 @@ namespace Artikelstammabgleich.Tests
                 }
 
                 Directory.CreateDirectory(Path.GetDirectoryName(userConfig));
-                File.WriteAllText(userConfig, Config("userSettings", "URL", "https://user:8443/Eco"));
-                File.WriteAllText(appConfig, Config("userSettings", "URL", "https://app:8443/Eco").Replace("</configuration>",
-                    Config("applicationSettings", "UpnIdentity", "eco@example.org").Replace("<configuration>", "")));
+                File.WriteAllText(userConfig, "<configuration>" + Setting("userSettings", "URL", "https://user:8443/Eco") + "</configuration>");
+                File.WriteAllText(appConfig, "<configuration>" + Setting("userSettings", "URL", "https://app:8443/Eco")
+                    + Setting("applicationSettings", "UpnIdentity", "eco@example.org") + "</configuration>");
 
                 var viewModel = new MainWindowViewModel();
                 viewModel.ImportConnectionDataFromEcoCommand.Execute(null);
@@ -58,9 +58,9 @@ namespace Artikelstammabgleich.Tests
             }
         }
 
-        private static string Config(string section, string name, string value)
+        private static string Setting(string section, string name, string value)
         {
-            return $"<configuration><{section}><Eco.Client.Properties.Settings><setting name=\"{name}\"><value>{value}</value></setting></Eco.Client.Properties.Settings></{section}></configuration>";
+            return $"<{section}><Eco.Client.Properties.Settings><setting name=\"{name}\"><value>{value}</value></setting></Eco.Client.Properties.Settings></{section}>";
         }
 
         [Fact]
