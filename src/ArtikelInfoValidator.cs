@@ -86,7 +86,7 @@ namespace Artikelstammabgleich
 
         /// <summary>
         /// Result lists imported rows first, in input order, then removals for stored articles
-        /// absent from the import.
+        /// absent from the import that are not deleted yet.
         /// </summary>
         public IEnumerable<ChangeItem> GetChangeItems(IEnumerable<ArtikelInfo> artikelInfos, IEnumerable<ArtikelDto> existingArtikels)
         {
@@ -108,11 +108,11 @@ namespace Artikelstammabgleich
                 return new ChangeItem(artikel, GetNewValue(artikel, artikelInfo));
             }));
 
-            // Ids of existing articles matched by the import; all other stored articles are
-            // scheduled for removal.
+            // Ids of existing articles matched by the import; all other stored articles that are
+            // not deleted yet are scheduled for removal.
             var newIds = changes.Where(c => c.OldValue != null).Select(c => c.OldValue.Id).ToArray();
 
-            foreach (var item in artikels.Where(a => !newIds.Contains(a.Value.Id)))
+            foreach (var item in artikels.Where(a => !newIds.Contains(a.Value.Id) && a.Value.DeletedAt == null))
             {
                 changes.Add(new ChangeItem(item.Value, null));
             }

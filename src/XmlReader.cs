@@ -43,16 +43,15 @@ namespace Artikelstammabgleich
             var extName = GetString("Zusatzbezeichnung");
             if (!String.IsNullOrWhiteSpace(extName))
             {
-                // If Bezeichnung is missing but Zusatzbezeichnung is set, name is null and this
-                // throws.
-                name = name.TrimEnd() + " " + extName.TrimStart();
+                // If Bezeichnung is missing, Zusatzbezeichnung alone becomes the name.
+                name = name == null ? extName.TrimStart() : name.TrimEnd() + " " + extName.TrimStart();
             }
 
             return new ArtikelInfo()
             {
                 Nummer = GetString("Artikelnummer"),
                 Name = name,
-                Gebührenpflichtig = GetString("Artikeltyp").Equals("ge", StringComparison.CurrentCultureIgnoreCase),
+                Gebührenpflichtig = String.Equals(GetString("Artikeltyp"), "ge", StringComparison.CurrentCultureIgnoreCase),
                 KArtNr = GetString("Konto"),
                 KStNr = GetString("Kostenstelle"),
                 KTrNr = GetString("Kostentraeger"),
