@@ -115,7 +115,7 @@ namespace Artikelstammabgleich
             // Both identities are cleared first and at most one is set again, SPN taking
             // precedence. GetChannelFactory uses the same order, so it never sees both identities
             // set.
-            if (ShowDialog((object)identitySettings) == true)
+            if (ShowDialog(identitySettings) == true)
             {
                 SpnIdentity = null;
                 UpnIdentity = null;
@@ -156,19 +156,19 @@ namespace Artikelstammabgleich
             catch (CommunicationException exception)
             {
                 ConnectionStatus = Status.Error;
-                MessageBox.Show("Die Verbindung zum eCo-Server konnte nicht hergestellt werden." + Environment.NewLine + exception.Message, "Fehler beim Herstellen der Verbindung", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show("Die Verbindung zum eCo-Server konnte nicht hergestellt werden." + Environment.NewLine + exception.Message, "Fehler beim Herstellen der Verbindung", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             catch (TimeoutException)
             {
                 ConnectionStatus = Status.Error;
-                MessageBox.Show("Der eCo-Server antwortet nicht. Möglicherweise ist die angegebene Adresse falsch oder der Server nicht gestartet.", "Fehler beim Herstellen der Verbindung", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show("Der eCo-Server antwortet nicht. Möglicherweise ist die angegebene Adresse falsch oder der Server nicht gestartet.", "Fehler beim Herstellen der Verbindung", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             catch (Exception exception)
             {
                 ConnectionStatus = Status.Error;
-                MessageBox.Show(exception.Message, "Fehler beim Herstellen der Verbindung", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(exception.Message, "Fehler beim Herstellen der Verbindung", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             finally
@@ -200,10 +200,10 @@ namespace Artikelstammabgleich
         private void CollectObjects()
         {
             KostenartPreviewDto[] kostenarts = Execute(s => s.GetKostenartPreviewList(true)).Objects.OfType<KostenartPreviewDto>().ToArray();
-            KostenstellePreviewDto[] kostenstells = Execute(s => s.GetKostenstellePreviewList(true)).Objects.OfType<KostenstellePreviewDto>().ToArray();
+            KostenstellePreviewDto[] kostenstelles = Execute(s => s.GetKostenstellePreviewList(true)).Objects.OfType<KostenstellePreviewDto>().ToArray();
             KostenträgerPreviewDto[] kostenträgers = Execute(s => s.GetKostenträgerPreviewList(true)).Objects.OfType<KostenträgerPreviewDto>().ToArray();
 
-            _validator = new ArtikelInfoValidator(kostenarts, kostenstells, kostenträgers);
+            _validator = new ArtikelInfoValidator(kostenarts, kostenstelles, kostenträgers);
         }
 
         private ChannelFactory<IEcoService> ChannelFactory
@@ -248,7 +248,7 @@ namespace Artikelstammabgleich
             // lists are not rejected.
             return new ChannelFactory<IEcoService>(new WSHttpBinding(SecurityMode.TransportWithMessageCredential, reliableSessionEnabled: true)
             {
-                MaxReceivedMessageSize = 2147483647L,
+                MaxReceivedMessageSize = int.MaxValue,
                 OpenTimeout = new TimeSpan(0, 0, 15),
                 SendTimeout = new TimeSpan(0, 1, 30),
                 Security = { Message = { ClientCredentialType = MessageCredentialType.Windows } }
@@ -340,7 +340,7 @@ namespace Artikelstammabgleich
             }
             catch (Exception exception)
             {
-                MessageBox.Show("Fehler beim Einlesen der Datei." + Environment.NewLine + exception.Message, "Fehler beim Einlesen der Datei", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show("Fehler beim Einlesen der Datei." + Environment.NewLine + exception.Message, "Fehler beim Einlesen der Datei", MessageBoxButton.OK, MessageBoxImage.Error);
                 ImportStatus = Status.Error;
             }
         }
