@@ -29,36 +29,36 @@ namespace Artikelstammabgleich
         /// </summary>
         public IEnumerable<Error> GetArtikelInfoErrors(ArtikelInfo info)
         {
-            Error ee(int code) => new Error(code, info);
+            Error CreateError(int code) => new Error(code, info);
 
             if (string.IsNullOrWhiteSpace(info.KArtNr))
             {
-                yield return ee(1);
+                yield return CreateError(1);
             }
             else if (!kostenarts.TryGetValue(info.KArtNr, out var kostenArt))
             {
-                yield return ee(2);
+                yield return CreateError(2);
             }
             else if (!kostenArt.Artikelplanung)
             {
-                yield return ee(3);
+                yield return CreateError(3);
             }
             else if (kostenArt.IsDeleted)
             {
-                yield return ee(4);
+                yield return CreateError(4);
             }
 
             if (string.IsNullOrWhiteSpace(info.KStNr))
             {
-                yield return ee(5);
+                yield return CreateError(5);
             }
             else if (!kostenstelles.TryGetValue(info.KStNr, out var kostenStelle))
             {
-                yield return ee(6);
+                yield return CreateError(6);
             }
             else if (kostenStelle.IsDeleted)
             {
-                yield return ee(7);
+                yield return CreateError(7);
             }
 
             if (!string.IsNullOrWhiteSpace(info.KTrNr))
@@ -66,21 +66,21 @@ namespace Artikelstammabgleich
                 // A missing KArtNr (already error 1) is skipped, as TryGetValue throws on null.
                 if (info.KArtNr != null && kostenarts.TryGetValue(info.KArtNr, out var kostenArt2) && kostenArt2.Kostenträgerrelevanz == Kostenträgerrelevanz.Keine)
                 {
-                    yield return ee(8);
+                    yield return CreateError(8);
                 }
 
                 if (!kostenträgers.TryGetValue(info.KTrNr, out var kostenTräger))
                 {
-                    yield return ee(9);
+                    yield return CreateError(9);
                 }
                 else if (kostenTräger.IsDeleted)
                 {
-                    yield return ee(10);
+                    yield return CreateError(10);
                 }
             }
             else if (info.KArtNr != null && kostenarts.TryGetValue(info.KArtNr, out var kostenArt2) && kostenArt2.Kostenträgerrelevanz == Kostenträgerrelevanz.Pflicht)
             {
-                yield return ee(11);
+                yield return CreateError(11);
             }
         }
 
@@ -143,7 +143,7 @@ namespace Artikelstammabgleich
 
             if (!string.IsNullOrEmpty(artikelInfo.KArtNr) && kostenarts.TryGetValue(artikelInfo.KArtNr, out var kostenArt))
             {
-                artikel.Kostenart = new Eco.BusinessObjects.Business.Kostenart.KostenartListDto
+                artikel.Kostenart = new KostenartListDto
                 {
                     Id = kostenArt.Id,
                     Name = kostenArt.Name,
@@ -153,7 +153,7 @@ namespace Artikelstammabgleich
 
             if (!string.IsNullOrEmpty(artikelInfo.KStNr) && kostenstelles.TryGetValue(artikelInfo.KStNr, out var kostenStelle))
             {
-                artikel.Kostenstelle = new Eco.BusinessObjects.Business.Kostenstelle.KostenstelleListDto
+                artikel.Kostenstelle = new KostenstelleListDto
                 {
                     Id = kostenStelle.Id,
                     Name = kostenStelle.Name,
@@ -163,7 +163,7 @@ namespace Artikelstammabgleich
 
             if (!string.IsNullOrEmpty(artikelInfo.KTrNr) && kostenträgers.TryGetValue(artikelInfo.KTrNr, out var kostenTräger))
             {
-                artikel.Kostenträger = new Eco.BusinessObjects.Business.Kostenträger.KostenträgerListDto
+                artikel.Kostenträger = new KostenträgerListDto
                 {
                     Id = kostenTräger.Id,
                     Name = kostenTräger.Name,
